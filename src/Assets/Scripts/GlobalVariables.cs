@@ -1,0 +1,4 @@
+public static class GlobalVariables
+{
+    public static bool IsGamePlaying { get; set; }
+}

@@ -1,0 +1,7 @@
+using System;
+
+public sealed class MonoPInvokeCallbackAttribute : Attribute {
+
+  // Type specifies the delegate type.
+  public MonoPInvokeCallbackAttribute( Type type ) { }
+}
