@@ -121,7 +121,7 @@ public class GameController : MonoBehaviour
 
     private void RequestBannerAd()
     {
-        if (Application.platform == RuntimePlatform.Android)
+        if (Application.platform == RuntimePlatform.Android && adMobBannerView == null) // one banner, also when the launch restore asks again
         {
             adMobBannerView = new BannerView(adMobAdUnitId_Banner, AdSize.Banner, AdPosition.Bottom);
 
