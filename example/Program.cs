@@ -191,7 +191,7 @@ public static class Game
     // The Tower's yaw plus the layer's own, 0 to 359
     static int Angle(Transform layer)
     {
-        float yaw = GameObject.Find("Tower").transform.rotation.eulerAngles.y + layer.rotation.eulerAngles.y;
+        float yaw = layer.parent.rotation.eulerAngles.y + layer.rotation.eulerAngles.y;
         return (int)(yaw % 360f + 360f) % 360;
     }
 

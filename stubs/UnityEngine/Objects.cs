@@ -35,7 +35,7 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>() where T : Component
         {
-            return Host.scene.Where(g => !g.destroyed && g.activeSelf).SelectMany(g => g.components).OfType<T>().ToArray();
+            return Host.scene.Where(g => g.activeSelf).SelectMany(g => g.components).OfType<T>().ToArray();
         }
 
         internal Object Copy()
@@ -106,7 +106,7 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
-            return Host.scene.FirstOrDefault(g => !g.destroyed && g.active && g.name == name);
+            return Host.scene.FirstOrDefault(g => g.active && g.name == name);
         }
 
         // Calls that method, private ones too, on each MonoBehaviour of the object
