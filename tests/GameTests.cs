@@ -57,6 +57,8 @@ public class GameTests
         Game.Launch(args);
     }
 
+    static int RewardedVideoHandlers => ((Delegate)typeof(GoogleMobileAds.Api.RewardBasedVideoAd).GetField("OnAdClosed", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GoogleMobileAds.Api.RewardBasedVideoAd.Instance)).GetInvocationList().Length;
+
     static void Play()
     {
         Game.Run("play");
@@ -219,6 +221,9 @@ public class GameTests
             Assert.False(UI.adRemoveButton.gameObject.activeSelf);
             Assert.Equal(1, Count("Ad: banner shows at the Bottom"));
             Assert.Equal(1, Count("Ad: banner hidden"));
+            int handlers = RewardedVideoHandlers;
+            Game.Run("restart");
+            Assert.Equal(handlers, RewardedVideoHandlers);
 
             PlayerPrefs.DeleteAll();
             Game.Run("removeads");

@@ -517,11 +517,15 @@ public class GameController : MonoBehaviour
                 {
                     adMobInterstitial.Destroy();
                 }
-
-                adMobRewardBasedVideo.OnAdRewarded -= AdMobRewardBasedVideo_OnAdRewarded;
-                adMobRewardBasedVideo.OnAdClosed -= AdMobRewardBasedVideo_OnAdClosed;
-                adMobRewardBasedVideo.OnAdLoaded -= AdMobRewardBasedVideo_OnAdLoaded;
             }
+        }
+
+        // the rewarded video is set up also when ads were removed
+        if (Application.platform == RuntimePlatform.Android)
+        {
+            adMobRewardBasedVideo.OnAdRewarded -= AdMobRewardBasedVideo_OnAdRewarded;
+            adMobRewardBasedVideo.OnAdClosed -= AdMobRewardBasedVideo_OnAdClosed;
+            adMobRewardBasedVideo.OnAdLoaded -= AdMobRewardBasedVideo_OnAdLoaded;
         }
     }
 
